@@ -1,0 +1,7 @@
+namespace RObjects
+{
+    public interface IDtNotifierSharedAction
+    {
+        void RemoteMessage(string message);
+    }
+}
