@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -31,8 +32,10 @@ namespace Licenses.Tests
 			NotifierHost notifier = new NotifierHost();
 			Cache.Attach(service);
 			DtNotifierCache.Attach(notifier);
-			IDictionary<string, object> properties = new Dictionary<string, object> { { "port", 0 }, { "bindTo", "127.0.0.1" } };
-			TcpChannel channel = new TcpChannel((System.Collections.IDictionary)new System.Collections.Hashtable((System.Collections.IDictionary)properties), null, null);
+			Hashtable properties = new Hashtable();
+			properties["port"] = 0;
+			properties["bindTo"] = "127.0.0.1";
+			TcpChannel channel = new TcpChannel(properties, null, null);
 			ChannelServices.RegisterChannel(channel, false);
 			try
 			{
