@@ -31,5 +31,22 @@ namespace Licenses.Tests
 				File.Delete(resx);
 			}
 		}
+
+		[Fact]
+		public void CultureId_is_taken_from_a_lower_case_culture_part_of_the_file_name()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "Localization" + System.Guid.NewGuid().ToString("N"));
+			string resx = Path.Combine(Directory.CreateDirectory(folder).FullName, "Licenses.hu-hu.resx");
+			using (ResXResourceWriter writer = new ResXResourceWriter(resx))
+				writer.AddResource("product", "Termék");
+			try
+			{
+				Assert.Equal("hu-hu", new Localization(resx).CultureId);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }

@@ -70,7 +70,7 @@ namespace Pronounce
 
 		private bool IsValidCultureIdentifier(string cultureid)
 		{
-			return CultureInfo.GetCultures( CultureTypes.AllCultures).Any( culture => culture.Name == cultureid);
+			return CultureInfo.GetCultures( CultureTypes.AllCultures).Any( culture => string.Equals(culture.Name, cultureid, StringComparison.OrdinalIgnoreCase));
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace Pronounce
 		{
 			if (Texts == null)
 				return string.Empty;
-			return Texts.GetString(myTextID.ToString());
+			return Texts.GetString(myTextID.ToString()) ?? string.Empty;
 		}
 
 		/// <summary>
