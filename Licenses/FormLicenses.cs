@@ -21,7 +21,7 @@ using System.Runtime.InteropServices;
 namespace Licenses
 {
 	/// <summary>
-	/// Summary description for Form1.
+	/// The licence manager's window, which drives the activation tool.
 	/// </summary>
 	public class FormLicenses : System.Windows.Forms.Form, IApplicationSharedAction
 	{
@@ -179,7 +179,7 @@ namespace Licenses
 			// and the visit link shows if any has one, so both can be visible. A failed result
 			// leaves both false and hides them.
 			bool tRegistrationNeeded = false;
-			bool tRegElm = false;
+			bool tRegistered = false;
 
 			if(result.Result)
 			{
@@ -223,7 +223,7 @@ namespace Licenses
 						if (lic.user.Length >0)
 						{
 							regstatus = lic.user;
-							tRegElm = true;
+							tRegistered = true;
 						}
 						else
 						{
@@ -278,7 +278,7 @@ namespace Licenses
 			}
 			buttonRegister.Visible = tRegistrationNeeded;
 			linkRegistration.Visible = tRegistrationNeeded;
-			linkVisitRegistration.Visible = tRegElm;
+			linkVisitRegistration.Visible = tRegistered;
             
             // Every action handler disables the form before calling the activation tool. This is
             // the only place in the form that enables it again.
@@ -291,11 +291,11 @@ namespace Licenses
         /// <summary>
         /// output is the translated message in case there is one, a generic message otherwise.
         /// </summary>
-        private string getATErrorMessage(int errorCode)
+        private string getATErrorMessage(int errorSubCode)
         {
             // The subcode is padded to three digits, so 7 becomes "ATErr007" and 123 becomes
             // "ATErr123".
-            string label = "ATErr" + errorCode.ToString("000");
+            string label = "ATErr" + errorSubCode.ToString("000");
             string ATErrInternaliation = loc.FindFirstText(label);
             if (String.IsNullOrEmpty(ATErrInternaliation))
             {
@@ -443,7 +443,7 @@ namespace Licenses
 			}
 		}
 
-		private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		private void linkVisitRegistration_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			// The visit link opens the same address as the registration link.
 			linkRegistration_LinkClicked(sender, e);
@@ -842,7 +842,7 @@ namespace Licenses
 			this.toolTip1.SetToolTip(this.linkVisitRegistration, "Click this link to start navigation to a web page \r\nwhere you can log into your ac" +
         "count.\r\n");
 			this.linkVisitRegistration.Visible = false;
-			this.linkVisitRegistration.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+			this.linkVisitRegistration.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkVisitRegistration_LinkClicked);
 			// 
 			// linkRegistration
 			// 
