@@ -53,7 +53,7 @@ namespace Licenses
 
             // GetValue returns null when the key is missing and the default when the value is
             // missing. An empty stored value is handled on the next line.
-            string selectedResx = (string)Registry.GetValue(userPrefsKey, "GuiResx", defaultResx) ?? defaultResx;
+            string selectedResx = (string)Registry.GetValue(userPrefsKey, rvalGuiResx, defaultResx) ?? defaultResx;
             selectedResx = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), string.IsNullOrEmpty(selectedResx) ? defaultResx : selectedResx);
 
             // A first argument "culture=xx" overrides the saved choice and selects
@@ -70,7 +70,7 @@ namespace Licenses
             if (File.Exists(selectedResx))
             {
                 loc = new Pronounce.Localization(selectedResx);
-                Microsoft.Win32.Registry.SetValue(userPrefsKey, "GuiResx", Path.GetFileName(selectedResx));
+                Microsoft.Win32.Registry.SetValue(userPrefsKey, rvalGuiResx, Path.GetFileName(selectedResx));
             }
             else
             {
@@ -233,7 +233,7 @@ namespace Licenses
 
 						// The ID column is the file name up to its first dot, so "ABC.lic" shows
 						// "ABC". The cells follow the column order set in Localize.
-						ListViewItem item = new ListViewItem(new string[]{lic.name,lic.numberofclients.ToString(),status, fileInfo.Name.Split(".".ToCharArray()[0])[0], regstatus});
+						ListViewItem item = new ListViewItem(new string[]{lic.name,lic.numberofclients.ToString(),status, fileInfo.Name.Split('.')[0], regstatus});
 						// The LicInfo is kept so that removal can read the swid of the selected
 						// row.
 						item.Tag = lic;
@@ -325,19 +325,19 @@ namespace Licenses
 				// A missing element or a value that does not convert throws, which is caught
 				// below.
 				XmlNodeList nodeList = xmlDoc.GetElementsByTagName ("swid");
-				lic.swid = nodeList[0].InnerXml.ToString();
+				lic.swid = nodeList[0].InnerXml;
 				nodeList = xmlDoc.GetElementsByTagName ("code");
-				lic.code = nodeList[0].InnerXml.ToString();
+				lic.code = nodeList[0].InnerXml;
 				nodeList = xmlDoc.GetElementsByTagName ("name");
-				lic.name = nodeList[0].InnerXml.ToString();
+				lic.name = nodeList[0].InnerXml;
 				nodeList = xmlDoc.GetElementsByTagName ("user");
-				lic.user = nodeList[0].InnerXml.ToString();
+				lic.user = nodeList[0].InnerXml;
 				nodeList = xmlDoc.GetElementsByTagName ("numberofclients");
 				lic.numberofclients = Convert.ToInt32(nodeList[0].InnerXml);
 				nodeList = xmlDoc.GetElementsByTagName ("timelimited");
 				lic.timelimited = Convert.ToBoolean(nodeList[0].InnerXml);
 				nodeList = xmlDoc.GetElementsByTagName ("expires");
-				lic.expires = nodeList[0].InnerXml.ToString();
+				lic.expires = nodeList[0].InnerXml;
 
 				// If /license/attributes is missing, SelectSingleNode returns null, this throws,
 				// and the fields read above are returned.
@@ -558,7 +558,7 @@ namespace Licenses
 
 			try
 			{
-				var p = Process.Start(elevate);
+				Process.Start(elevate);
 			}
 			catch (Win32Exception)
 			{
