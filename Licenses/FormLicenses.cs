@@ -34,7 +34,7 @@ namespace Licenses
 		/// </summary>
 		private ExeConfigurationFileMap activationToolConfig = new ExeConfigurationFileMap();
 
-        // RKY059 registry key
+        // registry key
         private const string regKeyLicenses = @"SOFTWARE\Pridelio\Licenses";
 
         string myScriptOnUpdate;
@@ -417,7 +417,7 @@ namespace Licenses
             toolStripStatusIcon.Enabled = false;
             toolStripStatusIcon.Image = null;
             this.Enabled = false;
-            activationToolForm.PerformGenericValidation(); // RKY046
+            activationToolForm.PerformGenericValidation();
         }
 
         private void linkRegistration_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
